@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace FENRIREX
 {
-	internal static class Extensions
+	internal static class FENRIREXExtensions
 	{	
 		/// <summary>
 		/// Includes inactive children because of the true argument, and the object itself.
@@ -47,7 +47,7 @@ namespace FENRIREX
 		/// Depth-first: a child's own subtree is searched before its later siblings, and the parent
 		/// itself is never compared.
 		/// </summary>
-		private static GameObject FindChildWithName(Transform parent, string childName)
+		internal static GameObject FindChildWithName(Transform parent, string childName)
 		{
 			if (parent == null)
 				return null;
@@ -71,7 +71,7 @@ namespace FENRIREX
 		/// A name match without component T does not end the search; deeper children with the same
 		/// name are still checked.
 		/// </summary>
-		private static T FindChildWithName<T>(Transform parent, string childName)
+		internal static T FindChildWithName<T>(Transform parent, string childName)
 		where T : Component
 		{
 			if (parent == null)
@@ -92,6 +92,20 @@ namespace FENRIREX
 			}
 			
 			return default(T);
+		}
+
+		/// <summary>
+		/// Inside when other lies wholly within rect, Partial when the two overlap, Outside otherwise.
+		/// </summary>
+		internal static RectContainResult Contains(this Rect rect, Rect other)
+		{
+			if (other.x >= rect.x && other.x + other.width <= rect.x + rect.width && other.y >= rect.y && other.y + other.height <= rect.y + rect.height)
+				return RectContainResult.Inside;
+
+			if (other.x < rect.x + rect.width && other.x + other.width > rect.x && other.y < rect.y + rect.height && other.y + other.height > rect.y)
+				return RectContainResult.Partial;
+
+			return RectContainResult.Outside;
 		}
 	}
 }

@@ -7,10 +7,10 @@ namespace FENRIREX
 	public static class FENRIREXDebug
 	{
 		/// <summary>
-		/// Defaults to the first enum value until set internally, which with the usual order of
-		/// Minimal before Normal means only errors and exceptions are printed.
+		/// Starts at Normal, so errors, exceptions and messages marked normal are printed; warnings
+		/// and verbose messages need All.
 		/// </summary>
-		private static DebugLogLevels debugLevel;
+		private static DebugLogLevels debugLevel = DebugLogLevels.Normal;
 
 		public static DebugLogLevels DebugLevel { get => debugLevel; internal set => debugLevel = value; }
 		
@@ -21,54 +21,54 @@ namespace FENRIREX
 		public static void Log(object message, bool isNormal = false)
 		{
 			// Verbose-only messages need a level above Normal; messages marked isNormal already
-			// print above Minimal.
-			if (FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Normal
-			    || (isNormal && FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Minimal))
+			// print above None.
+			if (FENRIREXDebug.DebugLevel > DebugLogLevels.Normal
+			    || (isNormal && FENRIREXDebug.DebugLevel > DebugLogLevels.None))
 				Debug.Log(message);
 		}
 		
 		public static void Log(object message, UnityEngine.Object context, bool isNormal)
 		{
-			if (FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Normal
-			    || (isNormal && FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Minimal))
+			if (FENRIREXDebug.DebugLevel > DebugLogLevels.Normal
+			    || (isNormal && FENRIREXDebug.DebugLevel > DebugLogLevels.None))
 				Debug.Log(message, context);
 		}
 		
 		public static void LogWarning(object message)
 		{
 			// Warnings print only above Normal, which is stricter than errors.
-			if (FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Normal)
+			if (FENRIREXDebug.DebugLevel > DebugLogLevels.Normal)
 				Debug.LogWarning(message);
 		}
 		
 		public static void LogWarning(object message, UnityEngine.Object context)
 		{
-			if (FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Normal)
+			if (FENRIREXDebug.DebugLevel > DebugLogLevels.Normal)
 				Debug.LogWarning(message, context);
 		}
 		
 		public static void LogError(object message)
 		{
-			// Errors and exceptions print at any level above Minimal.
-			if (FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Minimal)
+			// Errors and exceptions print at any level above None.
+			if (FENRIREXDebug.DebugLevel > DebugLogLevels.None)
 				Debug.LogError(message);
 		}
 		
 		public static void LogError(object message, UnityEngine.Object context)
 		{
-			if (FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Minimal)
+			if (FENRIREXDebug.DebugLevel > DebugLogLevels.None)
 				Debug.LogError(message, context);
 		}
 		
 		public static void LogException(Exception exception)
 		{
-			if (FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Minimal)
+			if (FENRIREXDebug.DebugLevel > DebugLogLevels.None)
 				Debug.LogException(exception);
 		}
 
 		public static void LogException(Exception exception, UnityEngine.Object context)
 		{
-			if (FENRIREXDebug.DebugLevel > DebugLogLevels.DebugLogLevel_Minimal)
+			if (FENRIREXDebug.DebugLevel > DebugLogLevels.None)
 				Debug.LogException(exception, context);
 		}
 	}

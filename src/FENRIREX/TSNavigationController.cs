@@ -242,6 +242,7 @@ namespace FENRIREX
                 return null;
             }
 
+            SetIsInTransition(true);
             return StartCoroutine(PushNavigationControllerRoutine(newNavigationController, transitionOutCurrent, animated));
         }
 

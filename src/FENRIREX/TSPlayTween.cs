@@ -155,7 +155,9 @@ namespace FENRIREX
 					}
 
 					// Counts the tweens started in this call; OnFinished raises onFinished when it
-					// drops back to zero.
+					// drops back to zero. The listener is added below once per play, so an earlier
+					// play's is removed first.
+					tween.onFinished.RemoveListener(OnFinished);
 					++mActive;
 
 					if (playDirection == AnimationOrTween.Direction.Toggle)
