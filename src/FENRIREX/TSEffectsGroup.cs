@@ -270,9 +270,9 @@ namespace FENRIREX
 				// callers.
 				if (Application.isEditor && !Application.isPlaying) return;
 				
-				// Deactivates the target only when no tween instance is still enabled and every
-				// playDirection equals whenFinished as an integer, so the two enums must keep
-				// matching values.
+				// Deactivates the target only when no tween instance is still enabled or waiting for
+				// its delay, and every playDirection equals whenFinished as an integer, so the two
+				// enums must keep matching values.
 				if (whenFinished != AnimationOrTween.DisableCondition.DoNotDisable && tweens != null)
 				{
 					bool goTogether = true;
@@ -280,7 +280,7 @@ namespace FENRIREX
 					for (int i = 0; i < tweens.Count; i++)
 					{
 						TSPlayableTweenObject tween = tweens[i];
-						if (tween.enabled)
+						if (tween.enabled || tween.IsWaiting)
 						{
 							goTogether = false;
 							break;
@@ -334,27 +334,27 @@ namespace FENRIREX
 						// Stops at the first item that is not done, so later items are not asked
 						// once one is still playing.
 						if (!done) break;
-						done = tweens[i].IsFinished();
+						done = !tweens[i].IsWaiting && tweens[i].IsFinished();
 					}
 					for(int i=0; i < audios.Count; i++)
 					{
 						if (!done) break;
-						done = audios[i].IsFinished();
+						done = !audios[i].IsWaiting && audios[i].IsFinished();
 					}
 					for(int i=0; i < animations.Count; i++)
 					{
 						if (!done) break;
-						done = animations[i].IsFinished();
+						done = !animations[i].IsWaiting && animations[i].IsFinished();
 					}
 					for(int i=0; i < particleSystems.Count; i++)
 					{
 						if (!done) break;
-						done = particleSystems[i].IsFinished();
+						done = !particleSystems[i].IsWaiting && particleSystems[i].IsFinished();
 					}
 					for(int i=0; i < customs.Count; i++)
 					{
 						if (!done) break;
-						done = customs[i].IsFinished();
+						done = !customs[i].IsWaiting && customs[i].IsFinished();
 					}
 					
 					if (done)

@@ -32,6 +32,11 @@ namespace FENRIREX
 			return true;
 		}
 
+		/// <summary>
+		/// True while a play waits for its startDelay.
+		/// </summary>
+		internal bool IsWaiting => playAfterTime;
+
 		
 		internal virtual void UpdateName(int index)
 		{

@@ -20,20 +20,10 @@ namespace FENRIREX
 		}
 
 		/// <summary>
-		/// True when none of its tweens is still playing.
+		/// True once it has disabled itself, so that it agrees with `enabled`, which its owner's
+		/// whenFinished check reads.
 		/// </summary>
-		internal bool IsFinished
-		{
-			get
-			{
-				for (int i = 0; i < tweens.Length; i++)
-				{
-					if (tweens[i].enabled)
-						return false;
-				}
-				return true;
-			}
-		}
+		internal bool IsFinished => !enabled;
 
 		internal void PlayInternal(AnimationOrTween.TweenAction action, bool forward)
 		{
@@ -92,10 +82,17 @@ namespace FENRIREX
 				tweens[i].ResetToBeginning();
 		}
 
+		/// <summary>
+		/// Disables itself once none of its tweens is still playing.
+		/// </summary>
 		void Update()
 		{
-			if (IsFinished)
-				enabled = false;
+			for (int i = 0; i < tweens.Length; i++)
+			{
+				if (tweens[i].enabled)
+					return;
+			}
+			enabled = false;
 		}
 	}
 }

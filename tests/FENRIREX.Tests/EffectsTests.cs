@@ -127,8 +127,9 @@ namespace FENRIREX.Tests
 
 		/// <summary>
 		/// A group on its own object whose target has a CanvasRenderer, with one item of each kind:
-		/// a tween prefab fading the target in over 0.1 s, audio of 0.2 s after a 0.12 s delay, an
-		/// animation of 0.3 s, a particle system of 0.1 s and a custom item.
+		/// a tween prefab fading the target in over 0.1 s, audio of 0.2 s after a 0.2 s delay, so
+		/// that it starts after the others have ended, an animation of 0.1 s, a particle system of
+		/// 0.1 s and a custom item.
 		/// </summary>
 		class Effects
 		{
@@ -163,13 +164,13 @@ namespace FENRIREX.Tests
 			effects.audio = Child("Audio", groupObject.transform).AddComponent<AudioSource>();
 			effects.audio.length = 0.2f;
 			effects.animation = Child("Animation", groupObject.transform).AddComponent<Animation>();
-			effects.animation.clip = new AnimationClip { name = "Open", length = 0.3f };
+			effects.animation.clip = new AnimationClip { name = "Open", length = 0.1f };
 			effects.particles = Child("Particles", groupObject.transform).AddComponent<ParticleSystem>();
 			effects.particles.length = 0.1f;
 
 			Get<List<TSPlayableTweenObject>>(effects.group, "tweens").Add(Item<TSPlayableTweenObject>("tweenFab", prefab));
 			TSPlayableAudioObject audio = Item<TSPlayableAudioObject>("audioSource", effects.audio);
-			Set(audio, "startDelay", 0.12f);
+			Set(audio, "startDelay", 0.2f);
 			Get<List<TSPlayableAudioObject>>(effects.group, "audios").Add(audio);
 			Get<List<TSPlayableAnimationObject>>(effects.group, "animations").Add(Item<TSPlayableAnimationObject>("animation", effects.animation));
 			Get<List<TSPlayableParticleSystemObject>>(effects.group, "particleSystems").Add(Item<TSPlayableParticleSystemObject>("particleSystem", effects.particles));
@@ -196,12 +197,12 @@ namespace FENRIREX.Tests
 			Assert.True(effects.particles.isPlaying);
 			Assert.False(effects.audio.isPlaying);
 
-			RunFrames(4);
+			RunFrames(5);
 			Assert.Equal(1f, effects.target.GetComponent<CanvasRenderer>().GetAlpha());
 			Assert.True(effects.audio.isPlaying);
 			Assert.Equal(0, effects.finished);
 
-			RunFrames(4);
+			RunFrames(5);
 			Assert.Equal(1, effects.finished);
 			RunFrames(4);
 			Assert.Equal(1, effects.finished);
@@ -308,16 +309,39 @@ namespace FENRIREX.Tests
 		}
 
 		[Fact]
-		public void TSEffectsGroup_DisableAfterForwardDeactivatesTheTargetWhenTheTweensHaveFinished()
+		public void TSEffectsGroup_DisableAfterForwardDeactivatesTheTargetOnceADelayedTweenItemHasFinished()
 		{
-			Effects effects = Group();
-			effects.group.whenFinished = AnimationOrTween.DisableCondition.DisableAfterForward;
+			// Tween-only groups, one sitting on its own target and one beside it, each fading the
+			// target in over 0.1 s after a delay of 0.1 s.
+			GameObject[] targets = { Inactive("Target"), Inactive("Target") };
+			GameObject[] groupObjects = { targets[0], Inactive("Group") };
+			int finished = 0;
+			for (int i = 0; i < 2; i++)
+			{
+				targets[i].AddComponent<CanvasRenderer>().SetAlpha(0f);
+				TSTweenFab prefab = Prefab("Fade in").AddComponent<TSTweenFab>();
+				Fade(prefab.gameObject, 0.1f);
+				TSPlayableTweenObject item = Item<TSPlayableTweenObject>("tweenFab", prefab);
+				Set(item, "startDelay", 0.1f);
+				TSEffectsGroup group = groupObjects[i].AddComponent<TSEffectsGroup>();
+				group.tweenTarget = targets[i];
+				group.whenFinished = AnimationOrTween.DisableCondition.DisableAfterForward;
+				group.onFinished.AddListener(() => finished++);
+				Get<List<TSPlayableTweenObject>>(group, "tweens").Add(item);
+				targets[i].SetActive(true);
+				groupObjects[i].SetActive(true);
+				group.Play(true);
+			}
 
-			effects.group.Play(true);
-			RunFrames(2);
-			Assert.True(effects.target.activeSelf);
-			RunFrames(3);
-			Assert.False(effects.target.activeSelf);
+			RunFrames(4);
+			Assert.Equal(new[] { true, true }, new[] { targets[0].activeSelf, targets[1].activeSelf });
+			Assert.Equal(0.5f, targets[0].GetComponent<CanvasRenderer>().GetAlpha());
+			Assert.Equal(0, finished);
+
+			RunFrames(4);
+			Assert.Equal(1f, targets[1].GetComponent<CanvasRenderer>().GetAlpha());
+			Assert.Equal(new[] { false, false }, new[] { targets[0].activeSelf, targets[1].activeSelf });
+			Assert.Equal(2, finished);
 		}
 
 		[Fact]
