@@ -30,7 +30,7 @@ namespace FENRIREX
 		}
 
 		/// <summary>
-		/// Pops this from its navigation controller; without one there is nothing to go back from.
+		/// Pops the top of its navigation controller; without one there is nothing to go back from.
 		/// </summary>
 		public void Back()
 		{

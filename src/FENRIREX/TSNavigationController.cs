@@ -70,6 +70,7 @@ namespace FENRIREX
             public TransitionType transitionType = TransitionType.Push;
             public TSBaseViewController baseViewController = null;
             public bool animated = true;
+            public bool transitionOutCurrent = true;
 
             public TransitionCommand() { }
 
@@ -210,7 +211,7 @@ namespace FENRIREX
             {
                 if (allowTransitionQueueing)
                 {
-                    transitionQueue.Add(new TransitionCommand(TransitionCommand.TransitionType.PushNavigation, newNavigationController, animated));
+                    transitionQueue.Add(new TransitionCommand(TransitionCommand.TransitionType.PushNavigation, newNavigationController, animated) { transitionOutCurrent = transitionOutCurrent });
                     FENRIREXDebug.Log("Adding " + transitionQueue[transitionQueue.Count - 1].transitionType + " to queue");
                 }
                 else
@@ -223,14 +224,16 @@ namespace FENRIREX
             if (newNavigationController == null)
             {
                 FENRIREXDebug.LogWarning("Attempting to push null navigationController!");
+                HandleNextQueueItem();
                 return null;
             }
 
             // These checks run again inside the routine, because a queued request is validated
-            // only when it is replayed.
+            // only when it is replayed. A refused request hands on to the next queued one.
             if (navigationStack.Contains(newNavigationController))
             {
                 FENRIREXDebug.LogWarning("Pushed navigationcontroller is already on the stack!");
+                HandleNextQueueItem();
                 return null;
             }
 
@@ -239,6 +242,7 @@ namespace FENRIREX
             if (newNavigationController.NavigationController != null && newNavigationController.NavigationController != this)
             {
                 FENRIREXDebug.LogWarning("Pushed navigationcontroller is already on a different navigationStack!");
+                HandleNextQueueItem();
                 return null;
             }
 
@@ -440,6 +444,10 @@ namespace FENRIREX
                 }
             }
 
+            // The outer controller is set first, as PushNavigationController orders them, so that
+            // a shared raycaster ends as it was.
+            if (NavigationController != null)
+                NavigationController.SetIsInTransition(true);
             SetIsInTransition(true);
             return StartCoroutine(PopNavigationControllerRoutine(animated));
         }
@@ -481,10 +489,13 @@ namespace FENRIREX
 
             // Ownership is dropped only after the parent's screen has been shown, because the
             // lines above still read NavigationController.
+            TSNavigationController owner = NavigationController;
             NavigationController = null;
             //--- end transition in navigationController
 
             viewController.ViewDidAppear(animated);
+
+            owner.HandleNextQueueItem();
         }
 
 
@@ -971,7 +982,7 @@ namespace FENRIREX
                     break;
 
                 case TransitionCommand.TransitionType.PushNavigation:
-                    PushNavigationController(transition.baseViewController as TSNavigationController, transition.animated);
+                    PushNavigationController(transition.baseViewController as TSNavigationController, transition.transitionOutCurrent, transition.animated);
                     break;
 
                 case TransitionCommand.TransitionType.PopNavigation:

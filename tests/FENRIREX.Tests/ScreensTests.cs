@@ -202,6 +202,19 @@ namespace FENRIREX.Tests
 		}
 
 		[Fact]
+		public void Transitions_AQueuedRequestRefusedWhenReplayedIsSkippedAndTheNextOneRuns()
+		{
+			Build();
+
+			navigation.PushViewController(a);
+			navigation.PushNavigationController(null, true);
+			navigation.PushViewController(b);
+			RunFrames(30);
+
+			Assert.Equal(new[] { "A", "B" }, Stack(navigation));
+		}
+
+		[Fact]
 		public void Push_AScreenOnTheStackOrOnAnotherStackChangesNothingAndPoppingAnEmptyStackWarns()
 		{
 			FENRIREXDebug.DebugLevel = DebugLogLevels.All;
@@ -247,35 +260,66 @@ namespace FENRIREX.Tests
 			Assert.NotEqual(0, root.inputs);
 		}
 
+		TSNavigationController Nested(out Screen nestedRoot)
+		{
+			GameObject nestedObject = Inactive("Nested", canvas.transform);
+			nestedRoot = NewScreen("R2", nestedObject.transform);
+			TSNavigationController nested = Navigation(nestedObject, nestedRoot);
+			nestedObject.SetActive(true);
+			return nested;
+		}
+
 		[Fact]
 		public void NestedNavigation_PushAndPopANavigationControllerThroughItsOwnStack()
 		{
 			Build();
-			GameObject nestedObject = Inactive("Nested", canvas.transform);
-			Screen nestedRoot = NewScreen("R2", nestedObject.transform);
-			TSNavigationController nested = Navigation(nestedObject, nestedRoot);
-			nestedObject.SetActive(true);
+			TSNavigationController nested = Nested(out Screen nestedRoot);
+			navigation.PushViewController(a, false);
 
 			navigation.PushNavigationController(nested, true);
 			Assert.False(raycaster.enabled);
 			RunFrames(12);
-			Assert.False(root.gameObject.activeSelf);
+			Assert.False(a.gameObject.activeSelf);
 			Assert.Equal(1f, nestedRoot.ViewControllerPanel.alpha);
 			Assert.Same(nestedRoot, navigation.TopViewController);
 
 			nested.PushViewController(c);
 			RunFrames(12);
 			Assert.Same(c, navigation.TopViewController);
-			Assert.Same(root, navigation.LocalTopViewController);
+			Assert.Same(a, navigation.LocalTopViewController);
 			Assert.Equal(new[] { "R2", "C" }, Stack(nested));
 
 			nested.PopNavigationController();
 			RunFrames(12);
 			Assert.False(c.gameObject.activeSelf);
-			Assert.True(root.gameObject.activeSelf);
-			Assert.Equal(1f, root.ViewControllerPanel.alpha);
-			Assert.Empty(navigation.NavigationStack);
+			Assert.True(a.gameObject.activeSelf);
+			Assert.Equal(1f, a.ViewControllerPanel.alpha);
+			Assert.Equal(new[] { "A" }, Stack(navigation));
 			Assert.Null(nested.NavigationController);
+		}
+
+		[Fact]
+		public void NestedNavigation_RequestsOnTheOuterControllerWaitForANestedPopAndAQueuedNestedPushKeepsItsFlags()
+		{
+			Build();
+			TSNavigationController nested = Nested(out Screen nestedRoot);
+			navigation.PushNavigationController(nested, true, false);
+			nested.PushViewController(c, false);
+			calls.Clear();
+
+			nested.PopNavigationController();
+			navigation.PushViewController(b);
+			RunFrames(30);
+			Assert.Equal(new[] { "C WillDisappear", "C DidDisappear", "R WillAppear", "R DidAppear", "R WillDisappear", "R DidDisappear", "B WillAppear", "B DidAppear" }, calls);
+			Assert.Equal(new[] { "B" }, Stack(navigation));
+			Assert.True(raycaster.enabled);
+
+			navigation.PopViewController();
+			navigation.PushNavigationController(nested, true, false);
+			RunFrames(15);
+			Assert.Same(nestedRoot, navigation.TopViewController);
+			Assert.False(root.gameObject.activeSelf);
+			Assert.Equal(1f, nestedRoot.ViewControllerPanel.alpha);
 		}
 
 		/// <summary>A page view controller over Page_1 to Page_3, with previous and next buttons and end selections.</summary>
