@@ -61,7 +61,7 @@ namespace FENRIREX.Tests
 		{
 			GameObject root = new GameObject("Root");
 			GameObject plain = Child("Target", Child("First", root.transform).transform);
-			GameObject rendered = Child("Target", Child("Second", root.transform).transform);
+			GameObject rendered = Child("Target", plain.transform);
 			CanvasRenderer renderer = rendered.AddComponent<CanvasRenderer>();
 
 			Assert.Same(plain, root.FindChildWithName("Target"));

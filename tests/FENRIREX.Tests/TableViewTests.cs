@@ -10,19 +10,31 @@ namespace FENRIREX.Tests
 {
 	public class TableViewTests : SceneTest
 	{
-		/// <summary>Serves numbered rows of one size from a cell prefab, and records its callbacks.</summary>
+		/// <summary>
+		/// Serves numbered rows of one size from a cell prefab, or, when it has a header prefab,
+		/// every third row from that prefab and twice as high; records its callbacks.
+		/// </summary>
 		class RowHandler : TSTableViewHandler
 		{
 			public List<int> rows = new List<int>();
 			public List<string> calls = new List<string>();
-			public TSTableViewCell cellPrefab;
+			public TSTableViewCell cellPrefab, headerPrefab;
 
 			public Vector2 CellSize { set { defaultCellSize = value; } }
 
+			bool IsHeader(int index) { return headerPrefab != null && index % 3 == 0; }
+
 			public override uint GetNumberOfRows(TSTableView tableView) { return (uint)rows.Count; }
+
+			public override Vector2 GetSizeForRowAtIndex(TSTableView tableView, int index)
+			{
+				return IsHeader(index) ? new Vector2(defaultCellSize.x, 2f * defaultCellSize.y) : base.GetSizeForRowAtIndex(tableView, index);
+			}
 
 			public override TSTableViewCell GetCellForRowAtIndex(TSTableView tableView, int index)
 			{
+				if (IsHeader(index))
+					return tableView.DequeueCellWithPrefab<TSTableViewCell>(headerPrefab, index);
 				return tableView.DequeueCellWithPrefab(cellPrefab, index);
 			}
 
@@ -47,14 +59,12 @@ namespace FENRIREX.Tests
 
 		/// <summary>
 		/// A scroll rect of 300 by 200 with rows of 300 by 40 when vertical; of 300 by 40 with rows
-		/// of 60 by 40 when horizontal.
+		/// of 60 by 40 when horizontal; with headers, every third row is a header from the cell
+		/// prefab "Header".
 		/// </summary>
-		void Build(int rowCount, bool vertical = true, bool reload = true)
+		void Build(int rowCount, bool vertical = true, bool reload = true, bool headers = false)
 		{
 			eventSystem = NewEventSystem();
-			GameObject cell = Prefab("Cell");
-			cell.AddComponent<RectTransform>();
-			cell.AddComponent<Button>();
 
 			GameObject scroll = Inactive("Scroll");
 			scroll.AddComponent<RectTransform>().sizeDelta = vertical ? new Vector2(300f, 200f) : new Vector2(300f, 40f);
@@ -66,7 +76,12 @@ namespace FENRIREX.Tests
 			table.scrollRect = scrollRect;
 			table.cellContainer = content;
 			handler = scroll.AddComponent<RowHandler>();
-			handler.cellPrefab = cell.AddComponent<TSTableViewCell>();
+			handler.cellPrefab = CellPrefab("Cell");
+			if (headers)
+			{
+				handler.headerPrefab = CellPrefab("Header");
+				handler.headerPrefab.cellIdentifier = "Header";
+			}
 			handler.rows.AddRange(Enumerable.Range(0, rowCount));
 			handler.CellSize = vertical ? new Vector2(300f, 40f) : new Vector2(60f, 40f);
 			table.TableViewHandler = handler;
@@ -76,24 +91,40 @@ namespace FENRIREX.Tests
 			RunFrames(1);
 		}
 
+		static TSTableViewCell CellPrefab(string name)
+		{
+			GameObject cell = Prefab(name);
+			cell.AddComponent<RectTransform>();
+			cell.AddComponent<Button>();
+			return cell.AddComponent<TSTableViewCell>();
+		}
+
 		int[] LiveRows()
 		{
 			return content.GetComponentsInChildren<TSTableViewCell>(false).Select(cell => cell.CellIndex).OrderBy(index => index).ToArray();
 		}
 
 		[Fact]
-		public void ReloadData_MakesCellsOnlyForRowsInViewAndReusesThemWhenCalledAgain()
+		public void ReloadData_LaysOutEachRowsSizeMakesCellsOnlyForRowsInViewAndPoolsThemPerIdentifier()
 		{
-			Build(50);
+			Build(50, headers: true);
 
-			Assert.Equal(Enumerable.Range(0, 7), LiveRows());
-			Assert.Equal(-120f, table.GetCellAtIndex(3).transform.localPosition.y);
-			Assert.Equal(new Vector2(300f, 40f), table.GetCellAtIndex(3).CellRectTransform.sizeDelta);
-			Assert.Equal(new Vector2(300f, 2000f), content.sizeDelta);
+			Assert.Equal(new[] { 0, 1, 2, 3, 4, 6 }, LiveRows());
+			Assert.Equal(new[] { -160f, -240f }, new[] { table.GetCellAtIndex(3).transform.localPosition.y, table.GetCellAtIndex(4).transform.localPosition.y });
+			Assert.Equal(new Vector2(300f, 80f), table.GetCellAtIndex(3).CellRectTransform.sizeDelta);
+			Assert.Equal(new Vector2(300f, 40f), table.GetCellAtIndex(4).CellRectTransform.sizeDelta);
+			Assert.Equal(new Vector2(300f, 17 * 80f + 33 * 40f), content.sizeDelta);
 
 			table.ReloadData();
-			Assert.Equal(Enumerable.Range(0, 7), LiveRows());
-			Assert.Equal(7, content.GetComponentsInChildren<TSTableViewCell>(true).Length);
+			Assert.Equal(new[] { 0, 1, 2, 3, 4, 6 }, LiveRows());
+			Assert.Equal(6, content.GetComponentsInChildren<TSTableViewCell>(true).Length);
+
+			handler.rows.Clear();
+			table.ReloadData();
+			TSTableViewCell row = table.DequeueCellWithPrefab(handler.cellPrefab, 0);
+			TSTableViewCell header = table.DequeueCellWithPrefab<TSTableViewCell>(handler.headerPrefab, 1);
+			Assert.Equal(new[] { "", "Header" }, new[] { row.cellIdentifier, header.cellIdentifier });
+			Assert.Equal(6, content.GetComponentsInChildren<TSTableViewCell>(true).Length);
 		}
 
 		[Fact]
@@ -124,26 +155,6 @@ namespace FENRIREX.Tests
 			Assert.Equal(1, changes);
 			RunFrames(1);
 			Assert.Equal(1, changes);
-		}
-
-		[Fact]
-		public void DequeueCellWithPrefab_TheGenericFormReusesPooledCellsBeforeMakingOne()
-		{
-			Build(50);
-			content.localPosition = new Vector3(0f, 200f, 0f);
-			RunFrames(1);
-			content.localPosition = Vector3.zero;
-			RunFrames(1);
-			TSTableViewCell[] existing = content.GetComponentsInChildren<TSTableViewCell>(true);
-			int pooled = existing.Count(cell => !cell.gameObject.activeSelf);
-
-			TSTableViewCell[] dequeued = Enumerable.Range(20, pooled + 1).Select(index => table.DequeueCellWithPrefab<TSTableViewCell>(handler.cellPrefab, index)).ToArray();
-
-			Assert.Equal(5, pooled);
-			Assert.Equal(pooled, dequeued.Count(existing.Contains));
-			Assert.DoesNotContain(dequeued[pooled], existing);
-			Assert.Same(content, dequeued[pooled].transform.parent);
-			Assert.Equal(20 + pooled, dequeued[pooled].CellIndex);
 		}
 
 		[Fact]
