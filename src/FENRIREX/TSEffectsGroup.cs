@@ -334,27 +334,27 @@ namespace FENRIREX
 						// Stops at the first item that is not done, so later items are not asked
 						// once one is still playing.
 						if (!done) break;
-						done = !tweens[i].IsWaiting && tweens[i].IsFinished();
+						done = tweens[i].IsDone();
 					}
 					for(int i=0; i < audios.Count; i++)
 					{
 						if (!done) break;
-						done = !audios[i].IsWaiting && audios[i].IsFinished();
+						done = audios[i].IsDone();
 					}
 					for(int i=0; i < animations.Count; i++)
 					{
 						if (!done) break;
-						done = !animations[i].IsWaiting && animations[i].IsFinished();
+						done = animations[i].IsDone();
 					}
 					for(int i=0; i < particleSystems.Count; i++)
 					{
 						if (!done) break;
-						done = !particleSystems[i].IsWaiting && particleSystems[i].IsFinished();
+						done = particleSystems[i].IsDone();
 					}
 					for(int i=0; i < customs.Count; i++)
 					{
 						if (!done) break;
-						done = !customs[i].IsWaiting && customs[i].IsFinished();
+						done = customs[i].IsDone();
 					}
 					
 					if (done)

@@ -37,6 +37,11 @@ namespace FENRIREX
 		/// </summary>
 		internal bool IsWaiting => playAfterTime;
 
+		/// <summary>
+		/// An item waiting for its startDelay is not finished, whatever IsFinished says.
+		/// </summary>
+		internal bool IsDone() => !IsWaiting && IsFinished();
+
 		
 		internal virtual void UpdateName(int index)
 		{

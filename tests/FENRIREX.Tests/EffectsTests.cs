@@ -148,12 +148,7 @@ namespace FENRIREX.Tests
 			effects.target = target ?? new GameObject("Target");
 			if (target == null)
 				effects.target.AddComponent<CanvasRenderer>().SetAlpha(0f);
-			if (prefab == null)
-			{
-				prefab = Prefab("Fade in").AddComponent<TSTweenFab>();
-				Fade(prefab.gameObject, 0.1f);
-			}
-			effects.prefab = prefab;
+			effects.prefab = prefab ?? FadeInPrefab();
 
 			GameObject groupObject = Inactive("Group");
 			effects.group = groupObject.AddComponent<TSEffectsGroup>();
@@ -168,7 +163,7 @@ namespace FENRIREX.Tests
 			effects.particles = Child("Particles", groupObject.transform).AddComponent<ParticleSystem>();
 			effects.particles.length = 0.1f;
 
-			Get<List<TSPlayableTweenObject>>(effects.group, "tweens").Add(Item<TSPlayableTweenObject>("tweenFab", prefab));
+			Get<List<TSPlayableTweenObject>>(effects.group, "tweens").Add(Item<TSPlayableTweenObject>("tweenFab", effects.prefab));
 			TSPlayableAudioObject audio = Item<TSPlayableAudioObject>("audioSource", effects.audio);
 			Set(audio, "startDelay", 0.2f);
 			Get<List<TSPlayableAudioObject>>(effects.group, "audios").Add(audio);
@@ -177,6 +172,14 @@ namespace FENRIREX.Tests
 			Get<List<TSPlayableObject>>(effects.group, "customs").Add(new TSPlayableObject());
 			groupObject.SetActive(true);
 			return effects;
+		}
+
+		/// <summary>A tween prefab fading its target in over 0.1 s.</summary>
+		static TSTweenFab FadeInPrefab()
+		{
+			TSTweenFab prefab = Prefab("Fade in").AddComponent<TSTweenFab>();
+			Fade(prefab.gameObject, 0.1f);
+			return prefab;
 		}
 
 		static T Item<T>(string field, object value) where T : TSPlayableObject, new()
@@ -319,9 +322,7 @@ namespace FENRIREX.Tests
 			for (int i = 0; i < 2; i++)
 			{
 				targets[i].AddComponent<CanvasRenderer>().SetAlpha(0f);
-				TSTweenFab prefab = Prefab("Fade in").AddComponent<TSTweenFab>();
-				Fade(prefab.gameObject, 0.1f);
-				TSPlayableTweenObject item = Item<TSPlayableTweenObject>("tweenFab", prefab);
+				TSPlayableTweenObject item = Item<TSPlayableTweenObject>("tweenFab", FadeInPrefab());
 				Set(item, "startDelay", 0.1f);
 				TSEffectsGroup group = groupObjects[i].AddComponent<TSEffectsGroup>();
 				group.tweenTarget = targets[i];
