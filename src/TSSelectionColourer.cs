@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-public class TSSelectionColourer : ISelectHandler
+public class TSSelectionColourer : MonoBehaviour, ISelectHandler
 {
 	public CanvasRenderer selectionObject = null;
 	public Color normalColor = Color.blue;

@@ -396,11 +396,11 @@ namespace FENRIREX
 
 		/// <summary>
 		/// By default, disabling mid-play still raises onFinished so listeners waiting on it are
-		/// not left hanging.
+		/// not left hanging; an idle group raises nothing.
 		/// </summary>
 		void OnDisable()
 		{
-			if(raiseOnFinishedOnDisable)
+			if(raiseOnFinishedOnDisable && isPlaying)
 			{
 				isPlaying = false;
 				didTriggerFinished = true;
@@ -470,13 +470,13 @@ namespace FENRIREX
 		{
 			if (SelectIsAlsoHover)
 			{
-				if (triggerCondition == CustomEventTriggerType.OnSelect || triggerCondition == CustomEventTriggerType.OnHoverEnter) Play(false);
-				else if (alsoPlayReverse && triggerCondition == CustomEventTriggerType.OnDeselect || triggerCondition == CustomEventTriggerType.OnHoverEnter) Play(true);
+				if (alsoPlayReverse && (triggerCondition == CustomEventTriggerType.OnSelect || triggerCondition == CustomEventTriggerType.OnHoverEnter)) Play(false);
+				else if (triggerCondition == CustomEventTriggerType.OnDeselect) Play(true);
 			}
 			else
 			{
-				if (triggerCondition == CustomEventTriggerType.OnSelect) Play(false);
-				else if (alsoPlayReverse && triggerCondition == CustomEventTriggerType.OnDeselect) Play(true);
+				if (alsoPlayReverse && triggerCondition == CustomEventTriggerType.OnSelect) Play(false);
+				else if (triggerCondition == CustomEventTriggerType.OnDeselect) Play(true);
 			}
 		}
 		

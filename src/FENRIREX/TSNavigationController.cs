@@ -467,9 +467,9 @@ namespace FENRIREX
             // routine waits for all of them.
             yield return StartCoroutine(TransitionOutNavigationControllerRoutine(this, animated));
 
-            // The stack is cleared here, so PopAllFromStack that follows has nothing left to walk.
-            navigationStack.Clear();
+            // PopAllFromStack detaches every screen on the stack before the stack is cleared.
             PopAllFromStack();
+            navigationStack.Clear();
             // Removing this controller from the parent first makes the parent's TopViewController
             // return the screen beneath it.
             NavigationController.navigationStack.Remove(this);
@@ -539,6 +539,16 @@ namespace FENRIREX
             }
 
             TSViewController viewController = TopViewController;
+            // A screen inside a nested navigation controller is popped by that controller, which
+            // removes itself from this stack when its last screen goes.
+            if (viewController.NavigationController != null && viewController.NavigationController != this)
+            {
+                yield return viewController.NavigationController.PopViewController(animated);
+                SetIsInTransition(false);
+                HandleNextQueueItem();
+                yield break;
+            }
+
             // Ownership is dropped before the hide animation starts.
             viewController.NavigationController = null;
 

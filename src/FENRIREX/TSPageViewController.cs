@@ -157,7 +157,7 @@ namespace FENRIREX
 
 
             // Edit mode only; at runtime page visibility is left to SelectPage.
-            if (!Application.isPlaying)
+            if (!Application.isPlaying && pagesContainer != null)
             {
                 string selectedPageName = pagePrefix + (selectedPage + 1);
 
@@ -271,7 +271,9 @@ namespace FENRIREX
                 yield return CoroutineUtil.WaitForEndOfFrame;
             }
             oldPage.SetAlpha(0f);
-            oldPage.gameObject.SetActive(false);
+            // Selecting the page already shown fades it out and in again, so it stays active.
+            if (oldPage != newPage)
+                oldPage.gameObject.SetActive(false);
 
             timer = 0f;
             while (timer < duration)

@@ -102,6 +102,10 @@ namespace FENRIREX
 
 		int mActive = 0;
 
+		// Set by Play and cleared when Update deactivates the target, so nothing is deactivated
+		// before a play has finished.
+		bool mPlayed = false;
+
 
 		void Start()
 		{
@@ -128,11 +132,12 @@ namespace FENRIREX
 				go.SetActive(true);
 			}
 
+			mPlayed = true;
 			if (tweenGroups.Count == 0)
 			{
 				// No tween groups -- disable the game object.
 				if (whenFinished != AnimationOrTween.DisableCondition.DoNotDisable)
-					tweenTarget.SetActive(false);
+					go.SetActive(false);
 			}
 			else
 			{
@@ -260,9 +265,9 @@ namespace FENRIREX
 		{
 			if (Application.isEditor && !Application.isPlaying) return;
 			
-			// This runs every frame whether or not anything was played, so once all tweens are
-			// idle and their direction matches whenFinished, the target is deactivated.
-			if(whenFinished != AnimationOrTween.DisableCondition.DoNotDisable && tweenGroups != null)
+			// This runs every frame once something was played, so once all tweens are idle and
+			// their direction matches whenFinished, the target is deactivated.
+			if(mPlayed && whenFinished != AnimationOrTween.DisableCondition.DoNotDisable && tweenGroups != null)
 			{
 				// Disable the game object if all animations are finished
 				bool goTogether = true;
@@ -288,7 +293,10 @@ namespace FENRIREX
 				if (goTogether)
 				{
 					if (shouldDisable)
+					{
 						tweenTarget.SetActive(false);
+						mPlayed = false;
+					}
 				}
 			}
 		}

@@ -114,7 +114,10 @@ namespace FENRIREX
 			Vector3 newCellPosition = Vector3.zero;
 			ScrollRectDirection svDirection = ScrollRectUtil.GetDirection (scrollRect);
 			
+			// Deselected while the old rows still stand, so the handler gets its deselect callbacks.
+			DeselectAllCells();
 			allCellPositions.Clear();
+			infiniteOffset = Vector3.zero;
 			
 			// First we deque our current cells
 			List<TSTableViewCell> allCells = new List<TSTableViewCell>( activeCells.Count );
@@ -124,8 +127,6 @@ namespace FENRIREX
 			{
 				EnqueueCell ( cell );
 			}
-
-			DeselectAllCells();
 			
 			// Load all cells
 			uint LENGTH = tableViewHandler.GetNumberOfRows( this );
@@ -161,7 +162,7 @@ namespace FENRIREX
 			// Upade scroll view position
 			if ( svDirection == ScrollRectDirection.Vertical || svDirection == ScrollRectDirection.Both )
 				scrollRect.verticalNormalizedPosition = 1;
-			else if (svDirection == ScrollRectDirection.Horizontal || svDirection == ScrollRectDirection.Both)
+			if (svDirection == ScrollRectDirection.Horizontal || svDirection == ScrollRectDirection.Both)
 				scrollRect.horizontalNormalizedPosition = 0;
 			
 			// Seeds the Update change check; it is read from the scroll rect's transform here but
@@ -305,12 +306,12 @@ namespace FENRIREX
 
 		/// <summary>
 		/// Generic variant with the same pooling rule; a pooled cell of a different type but the
-		/// same identifier yields null from the cast.
+		/// same identifier is left in the pool and a new cell is made.
 		/// </summary>
 		public T DequeueCellWithPrefab< T >(T cellPrefab, int index) where T : TSTableViewCell
 		{
 			string cellIdentifier = cellPrefab.CellIdentifier;
-			if ( cellQueue.ContainsKey( cellIdentifier ) && cellQueue[cellIdentifier].Count != 0 )
+			if ( cellQueue.ContainsKey( cellIdentifier ) && cellQueue[cellIdentifier].Count != 0 && cellQueue[cellIdentifier][ 0 ] is T )
 			{
 				T cell = cellQueue[cellIdentifier][ 0 ] as T;
 				cellQueue[cellIdentifier].RemoveAt( 0 );
@@ -595,9 +596,9 @@ namespace FENRIREX
 			if ( index >= allCellPositions.Count )
 				return false;
 
+			// The content's position is already in the scroll rect's space.
 			Vector2 cellContainerPosition = cellContainer.localPosition;
-			Vector2 rectContentPosition = ScrollRectTransform.localPosition;
-			Vector3 localPosition = cellContainerPosition - rectContentPosition;
+			Vector3 localPosition = cellContainerPosition;
 			Rect containerRect = new Rect (-localPosition.x, localPosition.y, ScrollRectTransform.rect.width, ScrollRectTransform.rect.height);
 
 			Vector3 cellPosition = allCellPositions[index];
@@ -787,11 +788,14 @@ namespace FENRIREX
 			// Make sure we're at end position
 			cellContainer.localPosition = newCellPos;
 
-			// Re-enable movement by key, after animation is done
+			// Re-enable movement by key, after animation is done, also on cells pooled meanwhile
 			isAnimatingCellMovement = false;
 			navigation.mode = UnityEngine.UI.Navigation.Mode.Automatic;
 			for ( int i = 0; i < activeCells.Count; i++ )
 				activeCells[i].cell.SelectionButton.navigation = navigation;
+			foreach ( var queue in cellQueue.Values )
+				for ( int i = 0; i < queue.Count; i++ )
+					queue[i].SelectionButton.navigation = navigation;
 		}
 		
 		// INTERNAL DELEGATE METHOD for TSTableViewCell

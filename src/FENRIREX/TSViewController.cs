@@ -180,8 +180,12 @@ namespace FENRIREX
             {
                 TSEffectsGroup effect = transitionInTween[i];
 
+                // An empty slot counts as finished, so the transition does not wait for it.
                 if(effect == null)
+                {
+                    OnTransitionFinished();
                     continue;
+                }
 
                 // Effect groups whose event was never created get one, so AddListener never hits
                 // null.
@@ -223,7 +227,10 @@ namespace FENRIREX
                 TSEffectsGroup effect = transitionOutTween[i];
 
                 if (effect == null)
+                {
+                    OnTransitionFinished();
                     continue;
+                }
 
                 if (effect.onFinished == null)
                     effect.onFinished = new UnityEvent();

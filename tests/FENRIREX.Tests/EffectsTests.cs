@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using FENRIREX;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -99,6 +100,8 @@ namespace FENRIREX.Tests
 		{
 			TSPlayTween playTween = PlayTween(out _, out _);
 			playTween.whenFinished = AnimationOrTween.DisableCondition.DisableAfterForward;
+			RunFrames(1);
+			Assert.True(playTween.tweenTarget.activeSelf);
 
 			playTween.OnPointerExit(Pointer);
 			RunFrames(5);
@@ -366,18 +369,23 @@ namespace FENRIREX.Tests
 		{
 			Effects once = Group(TSEffectsGroup.CustomEventTriggerType.OnHoverEnter);
 			Effects both = Group(TSEffectsGroup.CustomEventTriggerType.OnHoverEnter);
+			Effects select = Group(TSEffectsGroup.CustomEventTriggerType.OnSelect);
+			Effects deselect = Group(TSEffectsGroup.CustomEventTriggerType.OnDeselect);
 			both.group.alsoPlayReverse = true;
 			once.group.onActivation = both.group.onActivation = TSEffectsGroup.ResetOnPlay.ContinueFromCurrent;
 			once.group.OnPointerEnter(Pointer);
 			both.group.OnPointerEnter(Pointer);
+			select.group.OnSelect(Pointer);
+			deselect.group.OnSelect(Pointer);
 			RunFrames(3);
 
 			once.group.OnPointerExit(Pointer);
 			both.group.OnPointerExit(Pointer);
+			select.group.OnDeselect(Pointer);
+			deselect.group.OnDeselect(Pointer);
 			RunFrames(3);
 
-			Assert.Equal(1f, once.target.GetComponent<CanvasRenderer>().GetAlpha());
-			Assert.Equal(0f, both.target.GetComponent<CanvasRenderer>().GetAlpha());
+			Assert.Equal(new[] { 1f, 0f, 1f, 1f }, new[] { once, both, select, deselect }.Select(effects => effects.target.GetComponent<CanvasRenderer>().GetAlpha()));
 		}
 
 		[Fact]

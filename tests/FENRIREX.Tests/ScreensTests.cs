@@ -115,6 +115,7 @@ namespace FENRIREX.Tests
 			List<TSEffectsGroup> transitionIn = Get<List<TSEffectsGroup>>(a, "transitionInTween");
 			transitionIn.Add(AnimationGroup(a.transform, 0.1f));
 			transitionIn.Add(AnimationGroup(a.transform, 0.3f));
+			transitionIn.Add(null);
 			a.gameObject.SetActive(false);
 
 			navigation.PushViewController(a);
@@ -289,6 +290,12 @@ namespace FENRIREX.Tests
 			Assert.Same(a, navigation.LocalTopViewController);
 			Assert.Equal(new[] { "R2", "C" }, Stack(nested));
 
+			navigation.PopViewController();
+			RunFrames(12);
+			Assert.Equal(new[] { "R2" }, Stack(nested));
+			Assert.Same(nestedRoot, navigation.TopViewController);
+			Assert.True(nestedRoot.gameObject.activeSelf);
+
 			nested.PopNavigationController();
 			RunFrames(12);
 			Assert.False(c.gameObject.activeSelf);
@@ -308,10 +315,10 @@ namespace FENRIREX.Tests
 			calls.Clear();
 
 			nested.PopNavigationController();
-			navigation.PushViewController(b);
+			navigation.PushViewController(c);
 			RunFrames(30);
-			Assert.Equal(new[] { "C WillDisappear", "C DidDisappear", "R WillAppear", "R DidAppear", "R WillDisappear", "R DidDisappear", "B WillAppear", "B DidAppear" }, calls);
-			Assert.Equal(new[] { "B" }, Stack(navigation));
+			Assert.Equal(new[] { "C WillDisappear", "C DidDisappear", "R WillAppear", "R DidAppear", "R WillDisappear", "R DidDisappear", "C WillAppear", "C DidAppear" }, calls);
+			Assert.Equal(new[] { "C" }, Stack(navigation));
 			Assert.True(raycaster.enabled);
 
 			navigation.PopViewController();
@@ -371,6 +378,11 @@ namespace FENRIREX.Tests
 			Assert.True(scene.pages[1].gameObject.activeSelf);
 			Assert.Equal(1f, scene.pages[1].GetAlpha());
 			Assert.Equal(new[] { 1 }, scene.changes);
+
+			scene.controller.SelectPage(1, true);
+			RunFrames(12);
+			Assert.True(scene.pages[1].gameObject.activeSelf);
+			Assert.Equal(new[] { 1, 1 }, scene.changes);
 		}
 
 		[Fact]

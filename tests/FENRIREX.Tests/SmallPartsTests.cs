@@ -118,15 +118,20 @@ namespace FENRIREX.Tests
 		}
 
 		[Fact]
-		public void TSSelectionColourer_OnSelectAppliesSelectedColorAndDoesNothingWithoutARenderer()
+		public void TSSelectionColourer_SelectingItsObjectAppliesSelectedColorAndDoesNothingWithoutARenderer()
 		{
-			CanvasRenderer renderer = new GameObject("Selection").AddComponent<CanvasRenderer>();
-			BaseEventData eventData = new BaseEventData(NewEventSystem());
+			EventSystem eventSystem = NewEventSystem();
+			GameObject button = new GameObject("Button");
+			TSSelectionColourer colourer = button.AddComponent<TSSelectionColourer>();
+			colourer.selectionObject = button.AddComponent<CanvasRenderer>();
+			colourer.selectedColor = Red;
+			GameObject plain = new GameObject("Plain");
+			plain.AddComponent<TSSelectionColourer>().selectedColor = Color.blue;
 
-			new TSSelectionColourer { selectionObject = renderer, selectedColor = Red }.OnSelect(eventData);
-			new TSSelectionColourer { selectedColor = Color.blue }.OnSelect(eventData);
+			eventSystem.SetSelectedGameObject(button);
+			eventSystem.SetSelectedGameObject(plain);
 
-			Assert.Equal(Red, renderer.GetColor());
+			Assert.Equal(Red, button.GetComponent<CanvasRenderer>().GetColor());
 		}
 
 		[Fact]

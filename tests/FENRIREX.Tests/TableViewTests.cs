@@ -181,6 +181,7 @@ namespace FENRIREX.Tests
 		public void IsCellVisible_OnlyForARowWhollyInView()
 		{
 			Build(50);
+			table.transform.localPosition = new Vector3(0f, 100f, 0f);
 			content.localPosition = new Vector3(0f, 20f, 0f);
 
 			Assert.True(table.IsCellVisible(1));
@@ -208,7 +209,7 @@ namespace FENRIREX.Tests
 		[Fact]
 		public void EnsureCellIsVisible_MovesTheContentSoTheRowMeetsTheBottomOrTheTopEdge()
 		{
-			Build(50);
+			Build(12);
 			table.SelectCell(0);
 
 			table.EnsureCellIsVisible(10);
@@ -216,6 +217,7 @@ namespace FENRIREX.Tests
 			Assert.InRange(content.localPosition.y, 1f, 239f);
 			RunFrames(5);
 			Assert.Equal(240f, content.localPosition.y);
+			Assert.All(content.GetComponentsInChildren<Button>(true), button => Assert.Equal(Navigation.Mode.Automatic, button.navigation.mode));
 
 			eventSystem.SetSelectedGameObject(table.GetCellAtIndex(10).gameObject);
 			table.EnsureCellIsVisible(2);
@@ -264,9 +266,15 @@ namespace FENRIREX.Tests
 			Assert.Equal(40f, Get<List<Vector3>>(table, "allCellPositions")[0].y);
 			Assert.Equal(new[] { 9, 0, 1 }, handler.rows.Take(3));
 
+			table.ReloadData();
+			content.localPosition = new Vector3(0f, -10f, 0f);
+			RunFrames(1);
+			Assert.Equal(new[] { "Reorder 9 to 0", "Reorder 9 to 0" }, handler.calls);
+			Assert.Equal(40f, Get<List<Vector3>>(table, "allCellPositions")[0].y);
+
 			content.localPosition = new Vector3(0f, 250f, 0f);
 			RunFrames(1);
-			Assert.Equal(new[] { "Reorder 9 to 0", "Reorder 0 to 9" }, handler.calls);
+			Assert.Equal(new[] { "Reorder 9 to 0", "Reorder 9 to 0", "Reorder 0 to 9" }, handler.calls);
 			Assert.Equal(0f, Get<List<Vector3>>(table, "allCellPositions")[0].y);
 		}
 	}
