@@ -23,7 +23,7 @@ namespace FENRIREX
         {
             add
             {
-                Action<int> temp = OnPageChanged2;
+                Action<int> temp = onPageChanged;
                 Action<int> prev;
 
                 do
@@ -31,14 +31,14 @@ namespace FENRIREX
                     prev = temp;
                     Action<int> next = (Action<int>)Delegate.Combine(prev, value);
 
-                    temp = System.Threading.Interlocked.CompareExchange(ref OnPageChanged2, next, prev);
+                    temp = System.Threading.Interlocked.CompareExchange(ref onPageChanged, next, prev);
 
                 } while (temp != prev);
             }
             // Same retry loop as add, using Delegate.Remove.
             remove
             {
-                Action<int> temp = OnPageChanged2;
+                Action<int> temp = onPageChanged;
                 Action<int> prev;
 
                 do
@@ -46,7 +46,7 @@ namespace FENRIREX
                     prev = temp;
                     Action<int> next =  (Action<int>)Delegate.Remove(prev, value);
 
-                    temp = System.Threading.Interlocked.CompareExchange(ref OnPageChanged2, next, prev);
+                    temp = System.Threading.Interlocked.CompareExchange(ref onPageChanged, next, prev);
 
                 } while (temp != prev);
             }
@@ -55,7 +55,7 @@ namespace FENRIREX
         /// Starts as a private no-op delegate that callers cannot remove, so the field is never
         /// null and is invoked without a check.
         /// </summary>
-        private Action<int> OnPageChanged2 = delegate { };   // handiling null
+        private Action<int> onPageChanged = delegate { };   // handiling null
 
         #endregion
 
@@ -239,7 +239,7 @@ namespace FENRIREX
                     }
                 }
 
-                OnPageChanged2(selectedPage);
+                onPageChanged(selectedPage);
             }
 
             UpdatePrevNextPageButtons();
@@ -288,7 +288,7 @@ namespace FENRIREX
             }
             newPage.SetAlpha(1f);
 
-            OnPageChanged2(selectedPage);
+            onPageChanged(selectedPage);
         }
         #endregion
     }

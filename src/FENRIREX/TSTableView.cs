@@ -421,7 +421,7 @@ namespace FENRIREX
 
 		Vector3 infiniteOffset = Vector3.zero;
 		Vector3 oldPosition = Vector3.zero;
-		int latestCelectedCellIndex = -1;
+		int latestSelectedCellIndex = -1;
 
 		void Update()
 		{
@@ -646,7 +646,7 @@ namespace FENRIREX
 
 			if ( IsCellVisible (index) ) return;
 			if ( activeCells.Count == 0 ) return;
-			if ( index == latestCelectedCellIndex ) return;
+			if ( index == latestSelectedCellIndex ) return;
 			
 			Vector3 newCellPos = cellContainer.localPosition;
 			Vector3 indexCellPos = allCellPositions[index];
@@ -655,7 +655,7 @@ namespace FENRIREX
 			
 			// Rows after the previous selection are aligned to the viewport's bottom or right
 			// edge, earlier rows to the top or left edge.
-			bool newSelectionIsBelow = index > latestCelectedCellIndex;
+			bool newSelectionIsBelow = index > latestSelectedCellIndex;
 			
 			ScrollRectDirection direction = ScrollRectUtil.GetDirection ( scrollRect );
 			bool animateMovement = false;
@@ -826,7 +826,7 @@ namespace FENRIREX
 			EnsureCellIsVisible ( SelectedCellIndex );
 			// Recorded after scrolling, so EnsureCellIsVisible compares against the previous
 			// selection to pick the scroll direction.
-			latestCelectedCellIndex = newSelection;
+			latestSelectedCellIndex = newSelection;
 		}
 		// END INTERNAL ============================================================================================
 		
