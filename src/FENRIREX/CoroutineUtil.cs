@@ -26,7 +26,7 @@ namespace FENRIREX
                 return WaitForSecondsICache[seconds];
             else
             {
-                WaitForSeconds newWaitForSeconds = new WaitForSeconds((float)seconds);
+                WaitForSeconds newWaitForSeconds = new WaitForSeconds(seconds);
                 WaitForSecondsICache.Add(seconds, newWaitForSeconds);
                 return newWaitForSeconds;
             }

@@ -83,7 +83,7 @@ namespace FENRIREX
 				{
 					T potentialComponent = child.GetComponent<T>();
 					if (potentialComponent != null)
-						return child.GetComponent<T>();
+						return potentialComponent;
 				}
 				
 				T childComponent = FindChildWithName<T>(child, childName);

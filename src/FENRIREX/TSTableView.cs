@@ -597,8 +597,7 @@ namespace FENRIREX
 				return false;
 
 			// The content's position is already in the scroll rect's space.
-			Vector2 cellContainerPosition = cellContainer.localPosition;
-			Vector3 localPosition = cellContainerPosition;
+			Vector3 localPosition = cellContainer.localPosition;
 			Rect containerRect = new Rect (-localPosition.x, localPosition.y, ScrollRectTransform.rect.width, ScrollRectTransform.rect.height);
 
 			Vector3 cellPosition = allCellPositions[index];
